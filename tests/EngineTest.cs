@@ -25,6 +25,7 @@ public abstract class EngineTest : IDisposable
     protected EngineTest()
     {
         Engine.Reset();
+        Time.deltaTime = 1f / 30f;
         Application.persistentDataPath = Temp();
         Application.dataPath = Temp();
         Application.streamingAssetsPath = Path.Combine(Root, "StreamingAssets");
