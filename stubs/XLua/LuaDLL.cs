@@ -51,7 +51,6 @@ namespace XLua.LuaDLL
         [DllImport(LIB)] public static extern int lua_rawequal(IntPtr L, int index1, int index2);
         [DllImport(LIB)] public static extern int lua_setmetatable(IntPtr L, int index);
         [DllImport(LIB)] public static extern int luaL_ref(IntPtr L, int t);
-        [DllImport(LIB)] public static extern void luaL_unref(IntPtr L, int t, int reference);
         [DllImport(LIB)] static extern int luaL_loadbufferx(IntPtr L, byte[] buff, UIntPtr size, string name, string mode);
         [DllImport(LIB)] static extern int lua_pcallk(IntPtr L, int nargs, int nresults, int errfunc, IntPtr ctx, IntPtr k);
 

@@ -228,7 +228,7 @@ namespace XLua
             }
             LuaAPI.lua_pushvalue(L, index);
             LuaFunction function = new LuaFunction(LuaAPI.luaL_ref(L, LuaAPI.LUA_REGISTRYINDEX), luaEnv);
-            var invoke = typeof(T).GetMethod("Invoke");
+            System.Reflection.MethodInfo invoke = typeof(T).GetMethod("Invoke");
             ParameterExpression[] parameters = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
             Expression call = Expression.Call(Expression.Constant(function), typeof(LuaFunction).GetMethod("Call"),
                 Expression.NewArrayInit(typeof(object), parameters.Select(p => Expression.Convert(p, typeof(object)))),
