@@ -84,7 +84,7 @@ public class ErrUploader : MonoBehaviour
 
 
         // The message is escaped so it fits in the query string. Only success is logged.
-        WWW www = new WWW("http://" + GameConfig.Uri + "/error?err=" + System.Uri.EscapeDataString(errMsg));
+        WWW www = new WWW("https://" + GameConfig.Uri + "/error?err=" + System.Uri.EscapeDataString(errMsg));
 
         yield return www;
         if (www.error == null)

@@ -821,7 +821,7 @@ public class Patch : MonoBehaviour
 
     public string GetServerUrl()
     {
-        string url = "http://" + GameConfig.Uri + GameConfig.GetPort() + "/";
+        string url = "https://" + GameConfig.Uri + GameConfig.GetPort() + "/";
         return url;
     }
 }

@@ -66,12 +66,13 @@ public abstract class EngineTest : IDisposable
 
     protected string Url(string file)
     {
-        return string.Format("http://127.0.0.1:{0}/Linux/{1}", Port, file);
+        return string.Format("https://127.0.0.1:{0}/Linux/{1}", Port, file);
     }
 
     protected void StartServer()
     {
         Server = new PatchServer(Port, Release);
+        Engine.trustedCertificates.Add(Server.Certificate);
     }
 
     protected void StartPatch()
@@ -108,5 +109,6 @@ public abstract class EngineTest : IDisposable
     public void Dispose()
     {
         Server?.Stop();
+        Engine.trustedCertificates.Clear();
     }
 }

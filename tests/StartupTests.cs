@@ -99,7 +99,7 @@ public class StartupTests : EngineTest
         Press("RightButton");
         if (dialog == "app too old")
         {
-            Assert.Equal(string.Format("http://127.0.0.1:{0}/app", Port), Application.openedURL);
+            Assert.Equal(string.Format("https://127.0.0.1:{0}/app", Port), Application.openedURL);
         }
         else if (dialog == "unusual version")
         {

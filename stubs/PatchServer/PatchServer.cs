@@ -1,6 +1,8 @@
-// Stand-in for the game's patch server (a game server is not rebuilt here): a small HTTP server on
+// Stand-in for the game's patch server (a game server is not rebuilt here): a small HTTPS server on
 // 127.0.0.1 that answers the patcher from a release folder:
-//   dotnet run --project stubs/PatchServer -- <port> <release folder>
+//   dotnet run --project stubs/PatchServer -- <port> <release folder> <certificate file>
+// Its certificate for 127.0.0.1 is made at start and written to the certificate file (PEM), for
+// the client to trust as one installed on the device.
 // The folder holds settings.json (minimumVer, permissionsVer) and a folder a platform with
 // version.txt, MD5File.bytes and the files it lists. "{server}" in version.txt stands for this
 // server's own address, which is what the version answer's url gives.
@@ -9,75 +11,97 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
-using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 
 public class PatchServer
 {
-    readonly HttpListener listener = new HttpListener();
+    readonly WebApplication app;
     readonly string release;
     readonly string server;
 
     public int MinimumVer;
     public int PermissionsVer;
 
+    /// <summary>
+    /// The self-signed certificate the server answers with.
+    /// </summary>
+    public readonly X509Certificate2 Certificate = MakeCertificate();
+
     public PatchServer(int port, string release)
     {
         this.release = Path.GetFullPath(release);
-        server = "http://127.0.0.1:" + port;
+        server = "https://127.0.0.1:" + port;
         JsonElement settings = JsonDocument.Parse(File.ReadAllText(Path.Combine(this.release, "settings.json"))).RootElement;
         MinimumVer = settings.GetProperty("minimumVer").GetInt32();
         PermissionsVer = settings.GetProperty("permissionsVer").GetInt32();
-        listener.Prefixes.Add(server + "/");
-        listener.Start();
-        new Thread(Serve) { IsBackground = true }.Start();
+        WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
+        builder.Logging.ClearProviders();
+        builder.WebHost.ConfigureKestrel(options =>
+        {
+            options.AllowSynchronousIO = true;
+            options.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(Certificate));
+        });
+        app = builder.Build();
+        app.Run(context =>
+        {
+            Serve(context);
+            return Task.CompletedTask;
+        });
+        app.StartAsync().Wait();
     }
 
     public static void Main(string[] args)
     {
-        new PatchServer(int.Parse(args[0]), args[1]);
-        Console.WriteLine("Patch server on http://127.0.0.1:{0}/ serving {1}", args[0], args[1]);
-        Thread.Sleep(Timeout.Infinite);
+        PatchServer patchServer = new PatchServer(int.Parse(args[0]), args[1]);
+        File.WriteAllText(args[2], patchServer.Certificate.ExportCertificatePem());
+        Console.WriteLine("Patch server on https://127.0.0.1:{0}/ serving {1}, certificate in {2}", args[0], args[1], args[2]);
+        patchServer.app.WaitForShutdown();
     }
 
     public void Stop()
     {
-        listener.Close();
+        app.StopAsync().Wait();
     }
 
-    void Serve()
+    /// <summary>
+    /// A certificate for 127.0.0.1, valid for a year from now.
+    /// </summary>
+    static X509Certificate2 MakeCertificate()
     {
-        while (listener.IsListening)
+        CertificateRequest request = new CertificateRequest("CN=127.0.0.1", ECDsa.Create(ECCurve.NamedCurves.nistP256), HashAlgorithmName.SHA256);
+        SubjectAlternativeNameBuilder names = new SubjectAlternativeNameBuilder();
+        names.AddIpAddress(IPAddress.Loopback);
+        request.CertificateExtensions.Add(names.Build());
+        return request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+    }
+
+    void Serve(HttpContext context)
+    {
+        try
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.GetContext();
-            }
-            catch (Exception)
-            {
-                return;
-            }
-            try
-            {
-                Answer(context.Request, context.Response);
-            }
-            catch (Exception e)
-            {
-                Console.WriteLine(e);
-                context.Response.StatusCode = 500;
-            }
-            context.Response.Close();
+            Answer(context.Request, context.Response);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e);
+            context.Response.StatusCode = 500;
         }
     }
 
-    void Answer(HttpListenerRequest request, HttpListenerResponse response)
+    void Answer(HttpRequest request, HttpResponse response)
     {
-        string path = request.Url.AbsolutePath;
-        if (path == "/php.action" && request.HttpMethod == "POST")
+        string path = request.Path.Value;
+        if (path == "/php.action" && request.Method == "POST")
         {
-            JsonElement command = JsonDocument.Parse(new StreamReader(request.InputStream).ReadToEnd()).RootElement;
+            JsonElement command = JsonDocument.Parse(new StreamReader(request.Body).ReadToEnd()).RootElement;
             string platform = PlatformFolder(command.GetProperty("args").GetProperty("platform").GetString());
             if (command.GetProperty("cmd").GetString() != "version" || platform == null)
             {
@@ -95,19 +119,19 @@ public class PatchServer
         }
         else if (path == "/error")
         {
-            Console.WriteLine("Error report: " + request.QueryString["err"]);
+            Console.WriteLine("Error report: " + request.Query["err"]);
             Write(response, new byte[0]);
         }
         else
         {
-            ServeFile(Uri.UnescapeDataString(path), response);
+            ServeFile(path, response);
         }
     }
 
     /// <summary>
     /// GET /platform/[dir/]md5!name: the release file when its md5 matches, else 404.
     /// </summary>
-    void ServeFile(string path, HttpListenerResponse response)
+    void ServeFile(string path, HttpResponse response)
     {
         string[] parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
         string platform = parts.Length > 1 ? PlatformFolder(parts[0]) : null;
@@ -140,9 +164,9 @@ public class PatchServer
         return Convert.ToHexString(MD5.HashData(data)).ToLower();
     }
 
-    static void Write(HttpListenerResponse response, byte[] data)
+    static void Write(HttpResponse response, byte[] data)
     {
-        response.ContentLength64 = data.Length;
-        response.OutputStream.Write(data, 0, data.Length);
+        response.ContentLength = data.Length;
+        response.Body.Write(data, 0, data.Length);
     }
 }

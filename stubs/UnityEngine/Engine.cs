@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using System.Threading;
 
@@ -17,6 +18,11 @@ namespace UnityEngine
     {
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static int frameCount;
+
+        /// <summary>
+        /// Certificates the device trusts beside the system's roots, as if installed on it.
+        /// </summary>
+        public static readonly X509Certificate2Collection trustedCertificates = new X509Certificate2Collection();
 
         /// <summary>
         /// One frame: Start for new scripts, Update for all, then the coroutines that may go on.

@@ -3,6 +3,8 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -13,7 +15,7 @@ namespace UnityEngine.Networking
     /// </summary>
     internal sealed class Transfer
     {
-        static readonly HttpClient client = new HttpClient();
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = Trusted });
         volatile bool finished;
         long received;
         long length = -1;
@@ -46,6 +48,25 @@ namespace UnityEngine.Networking
         public float progress
         {
             get { return finished ? 1f : length > 0 ? (float)received / length : 0f; }
+        }
+
+        /// <summary>
+        /// The system's check, or else a chain to one of Engine.trustedCertificates; the name must
+        /// match either way.
+        /// </summary>
+        static bool Trusted(HttpRequestMessage request, X509Certificate2 certificate, X509Chain chain, SslPolicyErrors errors)
+        {
+            if (errors != SslPolicyErrors.RemoteCertificateChainErrors)
+            {
+                return errors == SslPolicyErrors.None;
+            }
+            using (X509Chain device = new X509Chain())
+            {
+                device.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+                device.ChainPolicy.CustomTrustStore.AddRange(Engine.trustedCertificates);
+                device.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                return device.Build(certificate);
+            }
         }
 
         public string HttpError()
