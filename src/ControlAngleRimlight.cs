@@ -30,6 +30,11 @@ public class ControlAngleRimlight : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        Destroy(mat);
+    }
+
     void OnDisable()
     {
         if (image)
@@ -65,7 +70,10 @@ public class ControlAngleRimlight : MonoBehaviour
                 angle = (NextTime - Time.time) / Rate;
             }
 
-            mat.SetFloat("_angle", angle);
+            if (mat)
+            {
+                mat.SetFloat("_angle", angle);
+            }
             yield return null;
         }
     }

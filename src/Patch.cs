@@ -248,6 +248,7 @@ public class Patch : MonoBehaviour
             Debug.Log(request.error);
             DownloadVersionCompleted(VersionResType.DownloadFail, null);
         }
+        request.Dispose();
     }
 
     private void QuitGame()
@@ -672,6 +673,7 @@ public class Patch : MonoBehaviour
                 File.WriteAllBytes(outFile, www.bytes);
             }
             yield return 0;
+            www.Dispose();
             www = null;
         }
         else

@@ -332,6 +332,8 @@ namespace MelmeLix
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
+                www.Dispose();
+                callback(null);
             }
             else
             {

@@ -64,7 +64,10 @@ namespace MelmeLix
 
                 yield return www;
 
-                wwwDownload = null;
+                if (wwwDownload == www)
+                {
+                    wwwDownload = null;
+                }
 
                 if (!string.IsNullOrEmpty(www.error))
                 {
@@ -106,12 +109,17 @@ namespace MelmeLix
         /// <returns></returns>
         IEnumerator OnBackgroupDownload(string url, string path, System.Action<DownloadStatus> done, float delay)
         {
+            yield return new WaitForSeconds(delay);
+
             UnityWebRequest request = UnityWebRequest.Get(url);
             webRequest = request;
 
             yield return request.Send();
 
-            webRequest = null;
+            if (webRequest == request)
+            {
+                webRequest = null;
+            }
 
             if (request.isNetworkError || request.responseCode != (long)System.Net.HttpStatusCode.OK)
             {
@@ -130,6 +138,7 @@ namespace MelmeLix
 
                 done(DownloadStatus.Done);
             }
+            request.Dispose();
         }
 
         /// <summary>
@@ -154,7 +163,10 @@ namespace MelmeLix
 
             yield return request.Send();
 
-            webRequest = null;
+            if (webRequest == request)
+            {
+                webRequest = null;
+            }
 
             if (request.isNetworkError || request.responseCode != 200)
             {
@@ -166,6 +178,7 @@ namespace MelmeLix
 
                 done(bundle);
             }
+            request.Dispose();
         }
 
         /// <summary>
