@@ -651,7 +651,7 @@ public class Patch : MonoBehaviour
             float progress = WWWManager.Instance.GetProcess();
             if (assetSize > 0)
             {
-                progress = (float)(progress * currentAssetSize + loadAssetSize) / assetSize;
+                progress = (progress * currentAssetSize + loadAssetSize) / assetSize;
             }
             sliderLoad.value = progress;
             txtLoadPercent.text = ((int)(progress * 100)) + "%";
@@ -766,7 +766,7 @@ public class Patch : MonoBehaviour
                 bundle.Unload(false);
                 return null;
             }
-            gameObj = GameObject.Instantiate(patchPrefab, transform) as GameObject;
+            gameObj = GameObject.Instantiate(patchPrefab, transform);
             bundle.Unload(false);
         }
         else
@@ -783,7 +783,7 @@ public class Patch : MonoBehaviour
                 Debug.LogError("url is null ");
                 return null;
             }
-            gameObj = GameObject.Instantiate(patchPrefab2, transform) as GameObject;
+            gameObj = GameObject.Instantiate(patchPrefab2, transform);
         }
         return gameObj;
     }
